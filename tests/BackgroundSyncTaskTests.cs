@@ -17,14 +17,16 @@ namespace Tests
     {
         private static BackgroundTaskInstance Run(BackgroundSyncTask task, string friendsJson, string subject = null)
         {
-            var file = Path.GetTempFileName();
-            File.WriteAllText(file, friendsJson);
-            Environment.SetEnvironmentVariable("FRIENDS_FILE", friendsJson == null ? file + ".none" : file);
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            if (friendsJson != null)
+                File.WriteAllText(file, friendsJson);
+            Environment.SetEnvironmentVariable("FRIENDS_FILE", file);
             var details = new ApplicationTriggerDetails();
             if (subject != null)
                 details.Arguments["CalendarBirthdaySubject"] = subject;
             var instance = new BackgroundTaskInstance(details) { Progress = 50 };
             task.Run(instance);
+            File.Delete(file);
             return instance;
         }
 

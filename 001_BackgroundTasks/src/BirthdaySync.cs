@@ -36,6 +36,7 @@ namespace Facebook.SocialIntegration.Sync
                     await old.DeleteAsync();
             }
             var calendar = await store.CreateAppointmentCalendarAsync(CalendarName);
+            var today = DateTime.Today;
 
             foreach (var friend in friends.EnumerateArray())
             {
@@ -47,7 +48,7 @@ namespace Facebook.SocialIntegration.Sync
 
                 // The next birthday, today or later; 29 February waits for a leap year
                 var date = DateTime.MinValue;
-                for (var year = DateTime.Today.Year; date < DateTime.Today; year++)
+                for (var year = today.Year; date < today; year++)
                 {
                     if (day <= DateTime.DaysInMonth(year, month))
                         date = new DateTime(year, month, day);
