@@ -77,21 +77,21 @@ namespace Tests
         }
 
         [Fact]
-        public void ReceivesPlainTextAndDropsStatusRepliesAndShortOrBrokenLines()
+        public void ReceivesEachTextLineAndDropsStatusRepliesAndShortLines()
         {
             var strings = new List<string>();
             var data = new List<string>();
             this.shield.Connection.OnStringReceived = (sender, text) => strings.Add(text);
             this.shield.Connection.OnDataReceived = (sender, bytes) => data.Add(Encoding.UTF8.GetString(bytes));
 
-            foreach (var text in new[] { "+BTSTATE:4", "CONNECT:OK", "x", "line\r\n", "hello" })
+            foreach (var text in new[] { "+BTSTATE:4", "CONNECT:OK", "x", "line\r\n", "one\r\n+BTSTATE:1\r\ntwo" })
             {
                 this.shield.Shield.Write(text);
                 Thread.Sleep(300);
             }
 
-            Assert.Equal(new[] { "hello" }, strings);
-            Assert.Equal(new[] { "hello" }, data);
+            Assert.Equal(new[] { "line", "one", "two" }, strings);
+            Assert.Equal(new[] { "line", "one", "two" }, data);
         }
     }
 }

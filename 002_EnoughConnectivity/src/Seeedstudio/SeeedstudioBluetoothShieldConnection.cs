@@ -133,31 +133,28 @@ namespace Enough.Connectivity.Seeedstudio
                 chars[i] = tempChar;
             }
             var answerText = new string(chars);
-            // There might be multiple lines, we are waiting for the last answer:
+            // There might be multiple lines, each one is delivered on its own:
             var lines = answerText.Split(new[] { '\r', '\n' });
-            // Only the last line is delivered. Text ending in CR or LF leaves an empty last line,
-            // so nothing is delivered for it.
-            var lastLine = lines[lines.Length - 1];
-            // Last lines of zero or one character are dropped.
-            if (lastLine.Length > 1)
+            foreach (var line in lines)
             {
-                // Lines starting with '+' and "CONNECT:OK" are module status replies, not peer
-                // data.
-                if (lastLine[0] == '+' || "CONNECT:OK".Equals(lastLine))
+                // Lines of zero or one character are dropped.
+                if (line.Length > 1)
                 {
-                    return; // = OK
-                }
-                else
-                {
+                    // Lines starting with '+' and "CONNECT:OK" are module status replies, not peer
+                    // data.
+                    if (line[0] == '+' || "CONNECT:OK".Equals(line))
+                    {
+                        continue;
+                    }
                     if (_onStringReceived != null)
                     {
-                        _onStringReceived(this, lastLine);
+                        _onStringReceived(this, line);
                     }
                     if (_onDataReceived != null)
                     {
                         // Handlers get the line re-encoded as UTF-8 without its line break, not
                         // the raw bytes.
-                        var bufferTwo = Encoding.UTF8.GetBytes(lastLine);
+                        var bufferTwo = Encoding.UTF8.GetBytes(line);
                         _onDataReceived(this, bufferTwo);
                     }
                 }
