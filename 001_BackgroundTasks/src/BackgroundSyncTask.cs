@@ -46,15 +46,15 @@ namespace BackgroundTasks
 
             taskInstance.Canceled += this.OnCanceled;
 
-            var obj = appTriggerDetails.Arguments;
+            var arguments = appTriggerDetails.Arguments;
 
             // Each text is optional; when the key is absent the existing BirthdaySync value is
             // kept.
-            if (obj.ContainsKey("CalendarBirthdaySubject"))                        
-                BirthdaySync.BirthdaySubject = obj["CalendarBirthdaySubject"].ToString();
+            if (arguments.ContainsKey("CalendarBirthdaySubject"))                        
+                BirthdaySync.BirthdaySubject = arguments["CalendarBirthdaySubject"].ToString();
 
-            if (obj.ContainsKey("CalendarBirthdayDetails"))                                    
-                BirthdaySync.BirthdayDetails = obj["CalendarBirthdayDetails"].ToString();
+            if (arguments.ContainsKey("CalendarBirthdayDetails"))                                    
+                BirthdaySync.BirthdayDetails = arguments["CalendarBirthdayDetails"].ToString();
 
             taskInstance.Progress = 0;
 
