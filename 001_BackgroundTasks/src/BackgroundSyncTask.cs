@@ -60,7 +60,7 @@ namespace BackgroundTasks
 
             // Blocks this thread until the sync finishes; sync errors do not throw here, so
             // Complete below is still reached.
-            Task.WaitAll(new Task[] { SyncManager.SyncAsync(available: true, throwOnError: false) });
+            Task.WaitAll(SyncManager.SyncAsync(available: true, throwOnError: false));
 
             this.deferral.Complete();
         }

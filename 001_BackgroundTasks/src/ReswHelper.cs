@@ -33,7 +33,7 @@ namespace BackgroundTasks
                             ResourceContext.GetForCurrentView());
 
                 // A missing candidate keeps the default value.
-                if (candidate != default(ResourceCandidate))
+                if (candidate != null)
                     result = candidate.ValueAsString;
 
             }
