@@ -20,10 +20,9 @@ namespace Enough.Connectivity
             var bytes = Encoding.UTF8.GetBytes(data);
             if (sendLength)
             {
-                var length = bytes.Length;
                 // The length goes out as a separate four-byte write before the payload, so the
                 // receiver reads 4 + length bytes in all.
-                connection.SendInt(length);
+                connection.SendInt(bytes.Length);
             }
             connection.SendData(bytes);
         }

@@ -129,8 +129,7 @@ namespace Enough.Connectivity.Seeedstudio
             var chars = new char[totalRead];
             for (var i = 0; i < totalRead; i++)
             {
-                var tempChar = (char)buffer[i];
-                chars[i] = tempChar;
+                chars[i] = (char)buffer[i];
             }
             var answerText = new string(chars);
             // There might be multiple lines, each one is delivered on its own:
@@ -154,8 +153,7 @@ namespace Enough.Connectivity.Seeedstudio
                     {
                         // Handlers get the line re-encoded as UTF-8 without its line break, not
                         // the raw bytes.
-                        var bufferTwo = Encoding.UTF8.GetBytes(line);
-                        _onDataReceived(this, bufferTwo);
+                        _onDataReceived(this, Encoding.UTF8.GetBytes(line));
                     }
                 }
             }
